@@ -1,0 +1,33 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Sneak.Editor;
+namespace Sneak
+{
+    class PlayerEnd : Actor
+    {
+        public PlayerEnd(Level level)
+            : base(level, 3)
+        {
+            ColSize = new Point(20, 20);
+            ColOffset = new Point(-2, -2);
+        }
+
+        public override void OnHit(Actor actor)
+        {
+            bool allTreasures = false;
+            foreach (Actor actors in Level.objects)
+                if (actors is Treasure && !(actors as Treasure).Found)
+                    allTreasures = true;
+
+            if (Level.DialogComplete)
+            {
+                if (!allTreasures)
+                    Engine.S.OnLevelComplete();
+                else
+                    Level.ShowDialog("Still need to find stome stuff before I leave..",3);
+            }
+            base.OnHit(actor);
+        }
+    }
+}

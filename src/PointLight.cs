@@ -1,0 +1,15 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+using Sneak.Editor;
+namespace Sneak
+{
+    class PointLight : Actor
+    {
+        public PointLight(Level level, int type)
+            : base(level, -1)
+        {
+            LightType = LightType.Omni;
+        }
+    }
+}
