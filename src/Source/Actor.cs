@@ -55,6 +55,6 @@ namespace Sneak
         }
 
         public virtual void OnHit(Actor actor) { }
-        public AABB GetCollision() { return new AABB(Position + (Vector2)ColOffset, new Vector2(ColSize.X, ColSize.Y)); }
+        public AABB GetCollision() { return new AABB(Position + ColOffset.ToVector2(), new Vector2(ColSize.X, ColSize.Y)); }
     }
 }

@@ -235,13 +235,13 @@ namespace Sneak
 
             if (dialogIndex < Dialog.Length)
             {
-                var pos = new Vector2(Engine.GameX / 2 - Engine.S.font0.MeasureString(Dialog[dialogIndex]).X / 2, Engine.GameY / 2 + 36) - (Vector2)(Point)Engine.S.camera;
+                var pos = new Vector2(Engine.GameX / 2 - Engine.S.font0.MeasureString(Dialog[dialogIndex]).X / 2, Engine.GameY / 2 + 36) - Engine.S.camera.ToPoint().ToVector2();
                 sb.DrawString(Engine.S.font0, Dialog[dialogIndex], pos + Vector2.One, Color.Black);
                 sb.DrawString(Engine.S.font0, Dialog[dialogIndex], pos, Color.White);
             }
             else if (tempShow > DateTime.Now)
             {
-                var pos = new Vector2(Engine.GameX / 2 - Engine.S.font0.MeasureString(tempDialog).X / 2, Engine.GameY / 2 + 36) - (Vector2)(Point)Engine.S.camera;
+                var pos = new Vector2(Engine.GameX / 2 - Engine.S.font0.MeasureString(tempDialog).X / 2, Engine.GameY / 2 + 36) - Engine.S.camera.ToPoint().ToVector2();
                 sb.DrawString(Engine.S.font0, tempDialog, pos + Vector2.One, Color.Black);
                 sb.DrawString(Engine.S.font0, tempDialog, pos, Color.White);
             }
