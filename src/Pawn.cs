@@ -244,7 +244,7 @@ namespace Sneak
 
             public override void DrawOverlay(SpriteBatch sb)
             {
-                sb.Draw(Engine.S.pixel, new Rectangle(20, 120, (int)(Found * 216), 4), Color.Red);
+                sb.Draw(Engine.S.pixel, new Rectangle(20 - (int)Engine.S.camera.X, 120 - (int)Engine.S.camera.Y, (int)(Found * 216), 4), Color.Red);
                 base.DrawOverlay(sb);
             }
         }

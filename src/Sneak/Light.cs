@@ -28,6 +28,7 @@ namespace Sneak
         private static Texture2D light;
         private static byte[] data;
         private static byte[] black;
+        private static Color[] lightColors;
 
         private static RenderTarget2D renderTarget;
         private static Texture2D viewMask;
@@ -61,7 +62,8 @@ namespace Sneak
 
         public static void Initialize()
         {
-            light = new Texture2D(Engine.graphics.GraphicsDevice, 256, 144, false, SurfaceFormat.Alpha8);
+            light = new Texture2D(Engine.graphics.GraphicsDevice, 256, 144, false, SurfaceFormat.Color);
+            lightColors = new Color[256 * 144];
             black = new byte[256 * 144];
             data = new byte[256 * 144];
 
@@ -235,7 +237,9 @@ namespace Sneak
                 }
             }
 
-            light.SetData(data);
+            for (int i = 0; i < data.Length; i++)
+                lightColors[i].A = data[i];
+            light.SetData(lightColors);
         }
 
         public static void Draw(SpriteBatch sb)
