@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Microsoft.Xna.Framework.Input;
+
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Sneak.Tests
+{
+    /// <summary>
+    /// The one Engine of the test process, started as Program.Main starts it, and the means to drive it:
+    /// keys through Input and Level.Update, or whole frames with keys held on MonoGame's keyboard.
+    /// </summary>
+    static class Play
+    {
+        static readonly FieldInfo keyboard = typeof(Keyboard).GetField("_keys", BindingFlags.NonPublic | BindingFlags.Static);
+
+        public static Level FirstActive { get; private set; }
+
+        public static Engine Start()
+        {
+            if (Engine.S == null)
+            {
+                Directory.SetCurrentDirectory(AppContext.BaseDirectory);
+                new Engine() { IsFixedTimeStep = false }.RunOneFrame();
+                FirstActive = Engine.S.activeLevel;
+            }
+            return Engine.S;
+        }
+
+        public static Level Load(int index, bool skipDialog = true)
+        {
+            return Load(Path.Combine("Content", "level" + index + ".oel"), index, skipDialog);
+        }
+
+        /// <summary>Makes a fresh copy of the level active on the game screen, past its dialog (F2+F3) unless told.</summary>
+        public static Level Load(string path, int index, bool skipDialog = true)
+        {
+            Start().RestartLevel();
+            Engine.S.activeLevel = new Level(path, index);
+            Input.CurrentKey = new KeyboardState();
+            if (skipDialog)
+                Hold(1, Keys.F2, Keys.F3);
+            return Engine.S.activeLevel;
+        }
+
+        /// <summary>Holds the keys for some frames of the active level.</summary>
+        public static void Hold(int frames, params Keys[] keys)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                Input.LastKey = Input.CurrentKey;
+                Input.CurrentKey = new KeyboardState(keys);
+                Engine.S.activeLevel.Update();
+            }
+        }
+
+        /// <summary>Runs whole Engine frames (Update and Draw) with the keys held on the keyboard.</summary>
+        public static void Frames(int count, params Keys[] keys)
+        {
+            keyboard.SetValue(null, new List<Keys>(keys));
+            for (int i = 0; i < count; i++)
+                Engine.S.RunOneFrame();
+            keyboard.SetValue(null, new List<Keys>());
+        }
+
+        public static object Private(object owner, string name)
+        {
+            var type = owner as Type ?? owner.GetType();
+            return type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static | BindingFlags.Instance).GetValue(owner is Type ? null : owner);
+        }
+    }
+}
