@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
+using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 
 [assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
@@ -39,6 +40,7 @@ namespace Sneak.Tests
         {
             Start().RestartLevel();
             Engine.S.activeLevel = new Level(path, index);
+            Engine.S.camera = Vector2.Zero;
             Input.CurrentKey = new KeyboardState();
             if (skipDialog)
                 Hold(1, Keys.F2, Keys.F3);
@@ -59,10 +61,36 @@ namespace Sneak.Tests
         /// <summary>Runs whole Engine frames (Update and Draw) with the keys held on the keyboard.</summary>
         public static void Frames(int count, params Keys[] keys)
         {
-            keyboard.SetValue(null, new List<Keys>(keys));
+            KeysDown(keys);
             for (int i = 0; i < count; i++)
                 Engine.S.RunOneFrame();
-            keyboard.SetValue(null, new List<Keys>());
+            KeysDown();
+        }
+
+        /// <summary>Sets the keys that MonoGame's keyboard reports as down.</summary>
+        public static void KeysDown(params Keys[] keys)
+        {
+            keyboard.SetValue(null, new List<Keys>(keys));
+        }
+
+        /// <summary>Writes a one-view level (256x144, unlit, no dialog, the player at 92,100) with the layers and objects.</summary>
+        public static string Write(string friendly, string layers, string objects)
+        {
+            var path = Path.GetTempFileName();
+            File.WriteAllText(path, "<level width=\"256\" height=\"144\" Light=\"0\" PreDialog=\"\" FreezeUntilDialog=\"0\" Friendly=\"" + friendly + "\">" + layers
+                + "<Tile0 tileset=\"tiles\">-1</Tile0><Tile1 tileset=\"tiles\">-1</Tile1><Tile2 tileset=\"tiles\">-1</Tile2><Tile3 tileset=\"tiles\">-1</Tile3>"
+                + "<Obj><PlayerStart x=\"92\" y=\"100\" />" + objects + "</Obj></level>");
+            return path;
+        }
+
+        public static string Screen
+        {
+            get { return Private(Engine.S, "screen").ToString(); }
+        }
+
+        public static Dictionary<string, DateTime> SoundsPlayed
+        {
+            get { return (Dictionary<string, DateTime>)Private(typeof(Sound), "safes"); }
         }
 
         public static object Private(object owner, string name)

@@ -1,0 +1,51 @@
+using System.Linq;
+using Microsoft.Xna.Framework.Input;
+using Xunit;
+
+namespace Sneak.Tests
+{
+    public class LightTests
+    {
+        // the player stands at 92,100 (his eye at 100,113); a lamp at 92,32 shines from 100,40
+        const string lamp = "<Light Type=\"0\" x=\"92\" y=\"32\" />";
+
+        static string Layers(string colBase, string colVis, string colDuck)
+        {
+            return "<ColBase><rect x=\"0\" y=\"0\" w=\"256\" h=\"4\" />" + colBase + "</ColBase><ColVis>" + colVis + "</ColVis><ColDuck>" + colDuck + "</ColDuck>";
+        }
+
+        [Fact]
+        public void LampsLightTheDarkAndWallsCastShadows()
+        {
+            Play.Load(Play.Write("True", Layers("<rect x=\"80\" y=\"56\" w=\"40\" h=\"4\" />", "", ""), lamp), 1);
+
+            Assert.True(Light.GetLightValue(70, 40) < 100);
+            Assert.True(Light.GetLightValue(100, 70) >= 155);
+            Assert.Equal(255, Light.GetLightValue(230, 130));
+        }
+
+        [Fact]
+        public void TheViewStopsAtColVisAndAtLowCoverWhileDucking()
+        {
+            const string cover = "<rect x=\"80\" y=\"85\" w=\"40\" h=\"4\" />";
+            Play.Load(Play.Write("True", Layers("", cover, ""), lamp), 1);
+            Assert.True(Light.GetLightValue(100, 70) >= 155);
+
+            Play.Load(Play.Write("True", Layers("", "", cover), lamp), 1);
+            Assert.True(Light.GetLightValue(100, 70) < 100);
+            Play.Hold(1, Keys.LeftControl);
+            Assert.True(Light.GetLightValue(100, 70) >= 155);
+        }
+
+        [Fact]
+        public void AGuardsConePointsWhereHeWalks()
+        {
+            var level = Play.Load(Play.Write("True", Layers("", "", ""), "<NPC Name=\"Guard\" Dialog=\"RRRRRRRR\" Friendly=\"False\" x=\"60\" y=\"56\" />"), 1);
+            Play.Hold(2);
+            var eye = level.objects.OfType<Pawn>().First(p => p.Controller is Pawn.NPCController).Center;
+
+            Assert.True(Light.GetLightValue((int)eye.X + 30, (int)eye.Y) < 100);
+            Assert.True(Light.GetLightValue((int)eye.X - 30, (int)eye.Y) >= 155);
+        }
+    }
+}
