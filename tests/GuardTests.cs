@@ -1,4 +1,3 @@
-using System.Linq;
 using Microsoft.Xna.Framework;
 using Xunit;
 
@@ -9,7 +8,7 @@ namespace Sneak.Tests
         [Fact]
         public void AGuardWalksHisRoute()
         {
-            var guard = Play.Load(1).objects.OfType<Pawn>().First(p => p.Controller is Pawn.NPCController);
+            var guard = Play.Npcs(Play.Load(1))[0];
             var start = guard.Position;
 
             Play.Hold(23);
@@ -21,9 +20,8 @@ namespace Sneak.Tests
         [Fact]
         public void EachLetterIsSixteenPixelsTheRouteLoopsAndAFriendlyOneStands()
         {
-            var level = Play.Load(Play.Write("True", "<ColBase><rect x=\"0\" y=\"0\" w=\"256\" h=\"4\" /></ColBase><ColVis /><ColDuck />",
-                "<NPC Name=\"Guard\" Dialog=\"DDUU\" Friendly=\"False\" x=\"30\" y=\"30\" /><NPC Name=\"Butler\" Dialog=\"DDUU\" Friendly=\"True\" x=\"150\" y=\"30\" />"), 1);
-            var npcs = level.objects.OfType<Pawn>().Where(p => p.Controller is Pawn.NPCController).ToArray();
+            var level = Play.Load(Play.Write("True", "<NPC Name=\"Guard\" Dialog=\"DDUU\" Friendly=\"False\" x=\"30\" y=\"30\" /><NPC Name=\"Butler\" Dialog=\"DDUU\" Friendly=\"True\" x=\"150\" y=\"30\" />"), 1);
+            var npcs = Play.Npcs(level);
 
             Play.Hold(22);
             Assert.InRange(npcs[0].Position.Y - 30, 16, 17);

@@ -34,8 +34,8 @@ namespace Sneak.Tests
         public void CollisionMustBeRectanglesAndObjectsOfAKnownType()
         {
             Play.Start();
-            var circle = Play.Write("False", "<ColBase /><ColVis><circle x=\"0\" y=\"0\" r=\"4\" /></ColVis><ColDuck />", "");
-            var door = Play.Write("False", "<ColBase /><ColVis /><ColDuck />", "<Door x=\"0\" y=\"0\" />");
+            var circle = Play.Write("False", "", colVis: "<circle x=\"0\" y=\"0\" r=\"4\" />");
+            var door = Play.Write("False", "<Door x=\"0\" y=\"0\" />");
 
             Assert.Equal("Collision must be rectangles!", Assert.Throws<Exception>(() => new Level(circle, 1)).Message);
             Assert.StartsWith("Not implented type", Assert.Throws<Exception>(() => new Level(door, 1)).Message);
@@ -61,7 +61,7 @@ namespace Sneak.Tests
         public void DialogWaitsTenFramesGoesOnAfter200AndFreezesActorsUntilItsLine()
         {
             var level = Play.Load(1, skipDialog: false);
-            var guard = level.objects.OfType<Pawn>().First(p => p.Controller is Pawn.NPCController);
+            var guard = Play.Npcs(level)[0];
             var start = guard.Position;
 
             Play.Hold(9);

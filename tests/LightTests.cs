@@ -1,4 +1,3 @@
-using System.Linq;
 using Microsoft.Xna.Framework.Input;
 using Xunit;
 
@@ -9,15 +8,10 @@ namespace Sneak.Tests
         // the player stands at 92,100 (his eye at 100,113); a lamp at 92,32 shines from 100,40
         const string lamp = "<Light Type=\"0\" x=\"92\" y=\"32\" />";
 
-        static string Layers(string colBase, string colVis, string colDuck)
-        {
-            return "<ColBase><rect x=\"0\" y=\"0\" w=\"256\" h=\"4\" />" + colBase + "</ColBase><ColVis>" + colVis + "</ColVis><ColDuck>" + colDuck + "</ColDuck>";
-        }
-
         [Fact]
         public void LampsLightTheDarkAndWallsCastShadows()
         {
-            Play.Load(Play.Write("True", Layers("<rect x=\"80\" y=\"56\" w=\"40\" h=\"4\" />", "", ""), lamp), 1);
+            Play.Load(Play.Write("True", lamp, colBase: "<rect x=\"80\" y=\"56\" w=\"40\" h=\"4\" />"), 1);
 
             Assert.True(Light.GetLightValue(70, 40) < 100);
             Assert.True(Light.GetLightValue(100, 70) >= 155);
@@ -28,10 +22,10 @@ namespace Sneak.Tests
         public void TheViewStopsAtColVisAndAtLowCoverWhileDucking()
         {
             const string cover = "<rect x=\"80\" y=\"85\" w=\"40\" h=\"4\" />";
-            Play.Load(Play.Write("True", Layers("", cover, ""), lamp), 1);
+            Play.Load(Play.Write("True", lamp, colVis: cover), 1);
             Assert.True(Light.GetLightValue(100, 70) >= 155);
 
-            Play.Load(Play.Write("True", Layers("", "", cover), lamp), 1);
+            Play.Load(Play.Write("True", lamp, colDuck: cover), 1);
             Assert.True(Light.GetLightValue(100, 70) < 100);
             Play.Hold(1, Keys.LeftControl);
             Assert.True(Light.GetLightValue(100, 70) >= 155);
@@ -40,9 +34,9 @@ namespace Sneak.Tests
         [Fact]
         public void AGuardsConePointsWhereHeWalks()
         {
-            var level = Play.Load(Play.Write("True", Layers("", "", ""), "<NPC Name=\"Guard\" Dialog=\"RRRRRRRR\" Friendly=\"False\" x=\"60\" y=\"56\" />"), 1);
+            var level = Play.Load(Play.Write("True", "<NPC Name=\"Guard\" Dialog=\"RRRRRRRR\" Friendly=\"False\" x=\"60\" y=\"56\" />"), 1);
             Play.Hold(2);
-            var eye = level.objects.OfType<Pawn>().First(p => p.Controller is Pawn.NPCController).Center;
+            var eye = Play.Npcs(level)[0].Center;
 
             Assert.True(Light.GetLightValue((int)eye.X + 30, (int)eye.Y) < 100);
             Assert.True(Light.GetLightValue((int)eye.X - 30, (int)eye.Y) >= 155);

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
@@ -73,14 +74,23 @@ namespace Sneak.Tests
             keyboard.SetValue(null, new List<Keys>(keys));
         }
 
-        /// <summary>Writes a one-view level (256x144, unlit, no dialog, the player at 92,100) with the layers and objects.</summary>
-        public static string Write(string friendly, string layers, string objects)
+        /// <summary>
+        /// Writes a one-view level (256x144, unlit, no dialog, the player at 92,100) with the objects and collision,
+        /// and a wall along its top: the light needs at least one.
+        /// </summary>
+        public static string Write(string friendly, string objects, string colBase = "", string colVis = "", string colDuck = "")
         {
             var path = Path.GetTempFileName();
-            File.WriteAllText(path, "<level width=\"256\" height=\"144\" Light=\"0\" PreDialog=\"\" FreezeUntilDialog=\"0\" Friendly=\"" + friendly + "\">" + layers
+            File.WriteAllText(path, "<level width=\"256\" height=\"144\" Light=\"0\" PreDialog=\"\" FreezeUntilDialog=\"0\" Friendly=\"" + friendly + "\">"
+                + "<ColBase><rect x=\"0\" y=\"0\" w=\"256\" h=\"4\" />" + colBase + "</ColBase><ColVis>" + colVis + "</ColVis><ColDuck>" + colDuck + "</ColDuck>"
                 + "<Tile0 tileset=\"tiles\">-1</Tile0><Tile1 tileset=\"tiles\">-1</Tile1><Tile2 tileset=\"tiles\">-1</Tile2><Tile3 tileset=\"tiles\">-1</Tile3>"
                 + "<Obj><PlayerStart x=\"92\" y=\"100\" />" + objects + "</Obj></level>");
             return path;
+        }
+
+        public static Pawn[] Npcs(Level level)
+        {
+            return level.objects.OfType<Pawn>().Where(p => p.Controller is Pawn.NPCController).ToArray();
         }
 
         public static string Screen

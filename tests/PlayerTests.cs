@@ -8,7 +8,6 @@ namespace Sneak.Tests
 {
     public class PlayerTests
     {
-        const string oneWall = "<ColBase><rect x=\"0\" y=\"0\" w=\"256\" h=\"4\" /></ColBase><ColVis /><ColDuck />";
         const string lampAtPlayer = "<Light Type=\"0\" x=\"92\" y=\"90\" />";
 
         [Fact]
@@ -44,7 +43,7 @@ namespace Sneak.Tests
         [Fact]
         public void LightFillsTheBarUntilTheContinueScreen()
         {
-            var player = Play.Load(Play.Write("False", oneWall, lampAtPlayer), 1).playerC;
+            var player = Play.Load(Play.Write("False", lampAtPlayer), 1).playerC;
 
             Play.Hold(1);
             Assert.True(player.Seen);
@@ -57,17 +56,17 @@ namespace Sneak.Tests
         [Fact]
         public void DarknessDrainsTheBarFriendlyLevelsNeverSeeAndGuardsStopWhileSeen()
         {
-            var player = Play.Load(Play.Write("False", oneWall, ""), 1).playerC;
+            var player = Play.Load(Play.Write("False", ""), 1).playerC;
             player.Found = 0.5f;
             Play.Hold(10);
             Assert.Equal(0.45f, player.Found, 3);
 
-            player = Play.Load(Play.Write("True", oneWall, lampAtPlayer), 1).playerC;
+            player = Play.Load(Play.Write("True", lampAtPlayer), 1).playerC;
             Play.Hold(100);
             Assert.Equal(0, player.Found);
 
-            var level = Play.Load(Play.Write("False", oneWall, lampAtPlayer + "<NPC Name=\"Guard\" Dialog=\"RRRRRRRR\" Friendly=\"False\" x=\"10\" y=\"10\" />"), 1);
-            var guard = level.objects.OfType<Pawn>().First(p => p.Controller is Pawn.NPCController);
+            var level = Play.Load(Play.Write("False", lampAtPlayer + "<NPC Name=\"Guard\" Dialog=\"RRRRRRRR\" Friendly=\"False\" x=\"10\" y=\"10\" />"), 1);
+            var guard = Play.Npcs(level)[0];
             Play.Hold(1);
             var seenAt = guard.Position;
             Play.Hold(10);
