@@ -18,10 +18,10 @@ namespace Sneak
             if (controller == null) throw new ArgumentNullException();
             controller.Pawn = this;
             Controller = controller;
-            controller.Initialize();
-
             ColSize = new Point(10, 12);
             ColOffset = new Point(3, 7);
+
+            controller.Initialize();
         }
 
         public override void Update()

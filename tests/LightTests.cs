@@ -40,6 +40,10 @@ namespace Sneak.Tests
 
             Assert.True(Light.GetLightValue((int)eye.X + 30, (int)eye.Y) < 100);
             Assert.True(Light.GetLightValue((int)eye.X - 30, (int)eye.Y) >= 155);
+
+            // the cone starts at his head (4 px below his top), not at a player's middle
+            var top = Play.Npcs(level)[0].Position;
+            Assert.True(Light.GetLightValue((int)top.X + 38, (int)top.Y - 10) < 100);
         }
     }
 }
