@@ -66,7 +66,10 @@ namespace Sneak
         public static void Update()
         {
             if (Engine.S.activeLevel == null && currentSong != null)
+            {
                 currentSong.Stop();
+                currentSong = null;
+            }
             else if (Engine.S.activeLevel != null && (currentSong == null || currentSongIndex != Engine.S.activeLevel.Index))
             {
                 if (currentSong != null)
