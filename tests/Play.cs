@@ -43,6 +43,7 @@ namespace Sneak.Tests
             Engine.S.activeLevel = new Level(path, index);
             Engine.S.camera = Vector2.Zero;
             Input.CurrentKey = new KeyboardState();
+            Light.CalcLight(Engine.S.activeLevel); // else its first frame reads the light that the last test left
             if (skipDialog)
                 Hold(1, Keys.F2, Keys.F3);
             return Engine.S.activeLevel;
