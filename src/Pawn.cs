@@ -280,6 +280,7 @@ namespace Sneak
 
                     if (Dialog.Length > 0)
                     {
+                        if (cStart == Vector2.Zero) cStart = Pawn.Position; // Initialize ran before the level placed him
                         if (Vector2.Distance(cStart, Pawn.Position) >= 16)
                         {
                             cIndex++;

@@ -20,7 +20,7 @@ namespace Sneak.Tests
         [Fact]
         public void EachLetterIsSixteenPixelsTheRouteLoopsAndAFriendlyOneStands()
         {
-            var level = Play.Load(Play.Write("True", "<NPC Name=\"Guard\" Dialog=\"DDUU\" Friendly=\"False\" x=\"30\" y=\"30\" /><NPC Name=\"Butler\" Dialog=\"DDUU\" Friendly=\"True\" x=\"150\" y=\"30\" />"), 1);
+            var level = Play.Load(Play.Write("True", "<NPC Name=\"Guard\" Dialog=\"DUUD\" Friendly=\"False\" x=\"30\" y=\"30\" /><NPC Name=\"Butler\" Dialog=\"DDUU\" Friendly=\"True\" x=\"150\" y=\"30\" />"), 1);
             var npcs = Play.Npcs(level);
 
             Play.Hold(22);
