@@ -34,8 +34,8 @@ namespace Sneak
             if (DateTime.Now < show && active == this && Level.DialogComplete)
             {
                 Vector2 dPos = Center - origin;
-                if (dPos.X + measures.X > 256 - Engine.S.camera.X) dPos.X = 256 - Engine.S.camera.X - measures.X;
-                if (dPos.Y + measures.Y > 144 - Engine.S.camera.Y) dPos.Y = 144 - Engine.S.camera.Y - measures.Y;
+                if (dPos.X + measures.X > Engine.GameX - Engine.S.camera.X) dPos.X = Engine.GameX - Engine.S.camera.X - measures.X;
+                if (dPos.Y + measures.Y > Engine.GameY - Engine.S.camera.Y) dPos.Y = Engine.GameY - Engine.S.camera.Y - measures.Y;
                 if (dPos.X < -Engine.S.camera.X) dPos.X = -Engine.S.camera.X;
                 if (dPos.Y < -Engine.S.camera.Y) dPos.Y = -Engine.S.camera.Y;
 

@@ -62,10 +62,10 @@ namespace Sneak
 
         public static void Initialize()
         {
-            light = new Texture2D(Engine.graphics.GraphicsDevice, 256, 144, false, SurfaceFormat.Color);
-            lightColors = new Color[256 * 144];
-            black = new byte[256 * 144];
-            data = new byte[256 * 144];
+            light = new Texture2D(Engine.graphics.GraphicsDevice, Engine.GameX, Engine.GameY, false, SurfaceFormat.Color);
+            lightColors = new Color[Engine.GameX * Engine.GameY];
+            black = new byte[Engine.GameX * Engine.GameY];
+            data = new byte[Engine.GameX * Engine.GameY];
 
             for (int i = 0; i < black.Length; i++)
                 black[i] = 255;
@@ -179,9 +179,9 @@ namespace Sneak
                             int x3 = x + x2;
                             int y3 = y + y2;
 
-                            if (x3 >= 0 && y3 >= 0 && x3 < 256 && y3 < 144)
+                            if (x3 >= 0 && y3 >= 0 && x3 < Engine.GameX && y3 < Engine.GameY)
                             {
-                                int idx = y3 * 256 + x3;
+                                int idx = y3 * Engine.GameX + x3;
                                 if (viewMaskData[idx].A == 0)
                                     data[idx] = Math.Min(data[idx], (byte)Math.Min(255, player[x2, y2] + r.Next(noise)));
                             }
@@ -201,9 +201,9 @@ namespace Sneak
                             int x3 = x + x2;
                             int y3 = y + y2;
 
-                            if (x3 >= 0 && y3 >= 0 && x3 < 256 && y3 < 144)
+                            if (x3 >= 0 && y3 >= 0 && x3 < Engine.GameX && y3 < Engine.GameY)
                             {
-                                int idx = y3 * 256 + x3;
+                                int idx = y3 * Engine.GameX + x3;
                                 if (viewMaskData[idx].A == 0 && lightMaskData[idx].A == 0)
                                     data[idx] = Math.Min(data[idx], (byte)Math.Min(255, omni[x2, y2] + r.Next(noise)));
                             }
@@ -224,9 +224,9 @@ namespace Sneak
                             int x3 = x + x2;
                             int y3 = y + y2;
 
-                            if (x3 >= 0 && y3 >= 0 && x3 < 256 && y3 < 144)
+                            if (x3 >= 0 && y3 >= 0 && x3 < Engine.GameX && y3 < Engine.GameY)
                             {
-                                int idx = y3 * 256 + x3;
+                                int idx = y3 * Engine.GameX + x3;
                                 if (viewMaskData[idx].A == 0 && lightMaskData[idx].A == 0)
                                     data[idx] = Math.Min(data[idx], (byte)Math.Min(255, cone[a.Angle][x2, y2] + r.Next(noise)));
                             }
@@ -252,25 +252,25 @@ namespace Sneak
             x -= -(int)Engine.S.camera.X;
             y -= -(int)Engine.S.camera.Y;
 
-            if (x < 0 || y < 0 || x >= 256 || y >= 144)
+            if (x < 0 || y < 0 || x >= Engine.GameX || y >= Engine.GameY)
                 return 255;
 
-            return data[y * 256 + x];
+            return data[y * Engine.GameX + x];
         }
 
         public static void Init2()
         {
-            screenSq = Vector2.DistanceSquared(new Vector2(0, 0), new Vector2(256, 144));
-            renderTarget = new RenderTarget2D(Engine.graphics.GraphicsDevice, 256, 144, false, SurfaceFormat.Alpha8, DepthFormat.None);
+            screenSq = Vector2.DistanceSquared(new Vector2(0, 0), new Vector2(Engine.GameX, Engine.GameY));
+            renderTarget = new RenderTarget2D(Engine.graphics.GraphicsDevice, Engine.GameX, Engine.GameY, false, SurfaceFormat.Alpha8, DepthFormat.None);
 
-            viewMaskData = new Color[256 * 144];
-            lightMaskData = new Color[256 * 144];
+            viewMaskData = new Color[Engine.GameX * Engine.GameY];
+            lightMaskData = new Color[Engine.GameX * Engine.GameY];
 
             effect = new BasicEffect(Engine.graphics.GraphicsDevice);
             vb = new VertexBuffer(Engine.graphics.GraphicsDevice,
                 typeof(VertexPositionColor), 3000, BufferUsage.None);
 
-            orthProj = Matrix.CreateOrthographic(256, 144, 0, 1000);
+            orthProj = Matrix.CreateOrthographic(Engine.GameX, Engine.GameY, 0, 1000);
         }
 
         public static Texture2D renderMask(Vector2 eye, RenderTarget2D target, params AABB[][] collision)
