@@ -47,16 +47,16 @@ namespace Sneak
         private static BasicEffect effect;
         private static float screenSq;
 
-        private static byte ad;
+        private static byte playerAmbientCenter;
         public static byte PlayerAmbientCenter
         {
             get
             {
-                return ad;
+                return playerAmbientCenter;
             }
             private set
             {
-                ad = value;
+                playerAmbientCenter = value;
             }
         }
 
@@ -79,7 +79,7 @@ namespace Sneak
                 for (int y = 0; y < player.GetLength(1); y++)
                 {
                     float d = Vector2.DistanceSquared(new Vector2(x, y), new Vector2(64, 64));
-                    player[x, y] = (byte)MathHelper.Clamp(d / (float)max * 100 + 155, 0, 255);
+                    player[x, y] = (byte)MathHelper.Clamp(d / max * 100 + 155, 0, 255);
                 }
 
             omni = new byte[128, 128];
@@ -87,7 +87,7 @@ namespace Sneak
                 for (int y = 0; y < omni.GetLength(1); y++)
                 {
                     float d = Vector2.DistanceSquared(new Vector2(x, y), new Vector2(64, 64));
-                    omni[x, y] = (byte)MathHelper.Clamp(d / (float)max * 255, 0, 255);
+                    omni[x, y] = (byte)MathHelper.Clamp(d / max * 255, 0, 255);
                 }
 
             PlayerAmbientCenter = (byte)(player[player.GetLength(0) / 2, player.GetLength(1) / 2] + noise);
@@ -108,7 +108,7 @@ namespace Sneak
                         inner = (byte)(d / max2 * 255f);
 
                     if (a > MathHelper.PiOver2 - coneAngle / 2 && a < MathHelper.PiOver2 + coneAngle / 2)
-                        cone[0][x, y] = (byte)MathHelper.Clamp(d / (float)max * 255, 0, 255);
+                        cone[0][x, y] = (byte)MathHelper.Clamp(d / max * 255, 0, 255);
                     else
                         cone[0][x, y] = inner;
 
@@ -146,7 +146,7 @@ namespace Sneak
             coneOffset[2] = new Point(32, 64);
             coneOffset[3] = new Point(64, 32);
 
-            Init2();
+            InitializeMasks();
         }
         public static void CalcLight(Level level)
         {
@@ -258,7 +258,7 @@ namespace Sneak
             return data[y * Engine.GameX + x];
         }
 
-        public static void Init2()
+        public static void InitializeMasks()
         {
             screenSq = Vector2.DistanceSquared(new Vector2(0, 0), new Vector2(Engine.GameX, Engine.GameY));
             renderTarget = new RenderTarget2D(Engine.graphics.GraphicsDevice, Engine.GameX, Engine.GameY, false, SurfaceFormat.Alpha8, DepthFormat.None);
