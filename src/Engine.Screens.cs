@@ -16,7 +16,7 @@ namespace Sneak
         List<Level> levels = new List<Level>();
 
         #endregion
-        #region Event Listeners
+        #region Screen Fields
 
         int screenDrawTime = 0;
         int ContinuesLeft = 9;
@@ -70,15 +70,15 @@ namespace Sneak
         }
         void drawGameOver(SpriteBatch sb)
         {
-            sb.DrawString(font1, goText.ToString(), new Vector2((GameX - font1.MeasureString(goText.ToString()).X) / 2, 52), Color.DarkRed);
-            sb.DrawString(font0, goText2.ToString(), new Vector2((GameX - font0.MeasureString(goText2.ToString()).X) / 2, 82), Color.DarkRed);
+            sb.DrawString(font1, goText, new Vector2((GameX - font1.MeasureString(goText).X) / 2, 52), Color.DarkRed);
+            sb.DrawString(font0, goText2, new Vector2((GameX - font0.MeasureString(goText2).X) / 2, 82), Color.DarkRed);
         }
 
         void drawComplete(SpriteBatch sb)
         {
-            sb.DrawString(font1, teText.ToString(), new Vector2((GameX - font1.MeasureString(teText.ToString()).X) / 2, 52), Color.White);
-            sb.DrawString(font0, teText2.ToString(), new Vector2((GameX - font0.MeasureString(teText2.ToString()).X) / 2, 82), Color.WhiteSmoke);
-            sb.DrawString(font0, teText3.ToString(), new Vector2((GameX - font0.MeasureString(teText3.ToString()).X) / 2, 92), Color.WhiteSmoke);
+            sb.DrawString(font1, teText, new Vector2((GameX - font1.MeasureString(teText).X) / 2, 52), Color.White);
+            sb.DrawString(font0, teText2, new Vector2((GameX - font0.MeasureString(teText2).X) / 2, 82), Color.WhiteSmoke);
+            sb.DrawString(font0, teText3, new Vector2((GameX - font0.MeasureString(teText3).X) / 2, 92), Color.WhiteSmoke);
         }
     }
 }

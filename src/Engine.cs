@@ -150,7 +150,7 @@ namespace Sneak
                 activeLevel.Draw(sb);
             if (DrawTitle)
             {
-                sb.Draw(title, new Vector2(0, 34), Microsoft.Xna.Framework.Color.White);
+                sb.Draw(title, new Vector2(0, 34), Color.White);
             }
             sb.End();
 
