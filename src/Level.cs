@@ -117,7 +117,7 @@ namespace Sneak
                 case "PlayerEnd": return new PlayerEnd(this) { Position = pos };
                 case "Light": return new PointLight(this, Convert.ToInt32(node.Attributes["Type"].Value)){Position=pos};
                 case "Treasure": return new Treasure(this) { Position = pos };
-                case "NPC": return new Pawn(this, 2, new Pawn.NPCController() { Name = node.Attributes["Name"].Value, Dialog = node.Attributes["Dialog"].Value, Friendly = Convert.ToBoolean(node.Attributes["Friendly"].Value)}) { Position = pos };
+                case "NPC": return new Pawn(this, 2, new Pawn.NPCController() { Name = node.Attributes["Name"].Value, Route = node.Attributes["Dialog"].Value, Friendly = Convert.ToBoolean(node.Attributes["Friendly"].Value)}) { Position = pos };
                 case "Info": return new Info(this, node.Attributes["Text"].Value) { Position = pos };
                 default: throw new Exception("Not implented type: " + node.Name);
             }

@@ -82,7 +82,6 @@ namespace Sneak
             AABB HitBox = this.GetCollision();
             AABB nextBox = new AABB(HitBox.X + velocity.X, HitBox.Y + velocity.Y,
                                   HitBox.Width, HitBox.Height);
-            int layerCount = collision.Length;
 
             foreach (AABB[] aabbs in collision)
             {
@@ -252,7 +251,7 @@ namespace Sneak
         public class NPCController : PawnController
         {
             public string Name;
-            public string Dialog;
+            public string Route;
             public bool Friendly;
 
             int cIndex = 0;
@@ -278,16 +277,16 @@ namespace Sneak
                 {
                     PInput input = new PInput();
 
-                    if (Dialog.Length > 0)
+                    if (Route.Length > 0)
                     {
                         if (cStart == Vector2.Zero) cStart = Pawn.Position; // Initialize ran before the level placed him
                         if (Vector2.Distance(cStart, Pawn.Position) >= 16)
                         {
                             cIndex++;
                             cStart = Pawn.Position;
-                            if (cIndex >= Dialog.Length) cIndex = 0;
+                            if (cIndex >= Route.Length) cIndex = 0;
                         }
-                        pressCommand(ref input, Dialog[cIndex]);
+                        pressCommand(ref input, Route[cIndex]);
                     }
 
                     Pawn.pInput = input;

@@ -26,7 +26,7 @@ namespace Sneak.Tests
             Assert.Equal(2, level.objects.OfType<PointLight>().Count());
             Assert.Single(level.objects.OfType<PlayerEnd>());
             Assert.Equal(new[] { "RRRRRRRLLLLLLL", "RRRRRRRRRRLLLLLLLLLL" },
-                level.objects.OfType<Pawn>().Select(p => p.Controller).OfType<Pawn.NPCController>().Select(c => c.Dialog));
+                level.objects.OfType<Pawn>().Select(p => p.Controller).OfType<Pawn.NPCController>().Select(c => c.Route));
             Assert.Equal(new Vector2(48, 48), level.player.Position);
         }
 
