@@ -14,14 +14,14 @@ namespace Sneak
 
         public override void OnHit(Actor actor)
         {
-            bool allTreasures = false;
-            foreach (Actor actors in Level.objects)
-                if (actors is Treasure && !(actors as Treasure).Found)
-                    allTreasures = true;
+            bool treasureMissing = false;
+            foreach (Actor other in Level.objects)
+                if (other is Treasure && !(other as Treasure).Found)
+                    treasureMissing = true;
 
             if (Level.DialogComplete)
             {
-                if (!allTreasures)
+                if (!treasureMissing)
                     Engine.S.OnLevelComplete();
                 else
                     Level.ShowDialog("Still need to find stome stuff before I leave..",3);
